@@ -1,0 +1,5 @@
+[System.Serializable]
+public class DiscordWidgetGame
+{
+    public string name = string.Empty;
+}
