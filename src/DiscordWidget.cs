@@ -1,4 +1,3 @@
-using Michsky.UI.Frost;
 using System.Collections.Generic;
 using UnityEngine;
 /// <summary>

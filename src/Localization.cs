@@ -4,20 +4,19 @@ using UnityEngine;
 
 /// <summary>
 /// Translation arrays must be ordered like languages, and systemLanguages must be parallel to
-/// languages; both lists are filled outside this class.
+/// languages.
 /// </summary>
 public class Localization : MonoBehaviour
 {
-    public static List<string> languages;
-    public static List<SystemLanguage> systemLanguages;
-    private static string _language;
+    public static List<string> languages = new List<string> { "en", "fr", "es", "it", "pl", "pt" };
+    public static List<SystemLanguage> systemLanguages = new List<SystemLanguage> { SystemLanguage.English, SystemLanguage.French, SystemLanguage.Spanish, SystemLanguage.Italian, SystemLanguage.Polish, SystemLanguage.Portuguese };
+    private static string _language = string.Empty;
 
     public static string language
     {
         get
         {
-            // The backing field only triggers a load when it equals string.Empty, so it starts
-            // null and this branch does not run until something sets it to empty.
+            // The backing field starts empty, so the first read loads the saved or system language.
             if (_language == string.Empty)
             { //If the language has not already been set
                 //We load the language, set the language, and don't send an update

@@ -267,6 +267,8 @@ public class RentavexVersionManager : MonoBehaviour {
             }
         }
         #endregion
+        reminderButton.SetManager(this);
+        reminderButton.Enable(state == State.Updated ? RentavexStatus.Updated : (state == State.Obsolete ? RentavexStatus.Obsolete : RentavexStatus.Deprecated));
         if (PopupsManager.Settings.active) {
             PopupsManager.Settings.Show();
         }

@@ -44,6 +44,11 @@ public class SettingsPopup : MonoBehaviour
         }
     }
 
+    void Awake()
+    {
+        buttons.AddRange(GetComponentsInChildren<SettingsButton>(true));
+    }
+
     public void Show()
     {
         active = true;

@@ -464,7 +464,7 @@ public class UpdaterManager : MonoBehaviour
         {
             if (!ZipUtil.CheckPass(zipPath, pass))
             {
-                PopupsManager.Password.Show(this, pass == string.Empty);
+                PopupsManager.Password.Show(this, pass != null);
                 pass = string.Empty;
                 yield return new WaitWhile(() => pass == string.Empty);
             }
@@ -647,7 +647,7 @@ public class UpdaterManager : MonoBehaviour
         refreshButton.gameObject.SetActive(false);
         loadIcon.SetActive(false);
 
-        if (gameName == Game.NOTHING)
+        if (gameName == Game.Nothing)
         {
             Debug.LogError("gameName is Nothing - you must assign this variable prior to initializing the UpdaterManager (called on Start())");
             gameName = Game.IFSCL;

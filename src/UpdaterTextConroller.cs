@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using PatchKit;
 
 public class UpdaterTextController : MonoBehaviour
 {
