@@ -86,7 +86,7 @@ namespace UnityEngine
 
         internal static void Log(string message, string stackTrace, LogType type)
         {
-            if (Player.program != null)
+            if (Player.playing)
                 lock (threadLogs)
                     File.AppendAllText(Path.Combine(dataPath, "Player.log"), message + "\n" + stackTrace + "\n");
             if (Environment.CurrentManagedThreadId == Player.mainThread)
