@@ -218,6 +218,10 @@ public class JobTests
 
             l.Do("click Launcher/Popups/SelfUpdater/Update");
             Assert.Contains("Opening URL: http://127.0.0.1/Rentavex.dmg", l.output.ToString());
+            l.Do("click Launcher/Popups/SelfUpdater/Close");
+            Assert.Null(l.Find<SelfUpdaterUI>());
+            l.Do("click Launcher/StatusIcon");
+            Assert.NotNull(l.Find<SelfUpdaterUI>());
 
             manager.earliestSupportedVersion = global::Version.CreateFromFullNumber("1.4.3");
             manager.SetStateWithOnlineData();
