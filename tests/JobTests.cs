@@ -143,34 +143,25 @@ public class JobTests
     [Fact]
     public void AFlagChangesTheLanguageKeepsItAndTranslatesEveryText()
     {
-        string lang = Environment.GetEnvironmentVariable("LANG");
-        Environment.SetEnvironmentVariable("LANG", "fr_FR.UTF-8");
-        try
+        using (var l = new Launcher("fr_FR.UTF-8"))
         {
-            using (var l = new Launcher())
-            {
-                l.Do("frames 1");
-                Assert.Equal("JOUER", l.Text("Launcher/IFSCL/Play/Text"));
-                l.Do("click Launcher/Window/Settings");
-                l.Do("click " + Buttons + "2");
-                Assert.Equal("choix de la langue", l.Text("Launcher/Popups/Languages/Window/Title"));
-                Assert.Contains("image  Launcher/Popups/Languages/Window/Flags/pt: pt", l.Do("show"));
+            l.Do("frames 1");
+            Assert.Equal("JOUER", l.Text("Launcher/IFSCL/Play/Text"));
+            l.Do("click Launcher/Window/Settings");
+            l.Do("click " + Buttons + "2");
+            Assert.Equal("choix de la langue", l.Text("Launcher/Popups/Languages/Window/Title"));
+            Assert.Contains("image  Launcher/Popups/Languages/Window/Flags/pt: pt", l.Do("show"));
 
-                l.Do("click Launcher/Popups/Languages/Window/Flags/en");
-                Assert.Equal("en", PlayerPrefs.GetString("Language"));
-                Assert.Equal("PLAY", l.Text("Launcher/IFSCL/Play/Text"));
-                Assert.Equal("language selection", l.Text("Launcher/Popups/Languages/Window/Title"));
-                Assert.Equal("Rentavex Launcher 1.4.2 - by the Rentavex team", l.Text("Launcher/Window/Credits"));
+            l.Do("click Launcher/Popups/Languages/Window/Flags/en");
+            Assert.Equal("en", PlayerPrefs.GetString("Language"));
+            Assert.Equal("PLAY", l.Text("Launcher/IFSCL/Play/Text"));
+            Assert.Equal("language selection", l.Text("Launcher/Popups/Languages/Window/Title"));
+            Assert.Equal("Rentavex Launcher 1.4.2 - by the Rentavex team", l.Text("Launcher/Window/Credits"));
 
-                l.Do("click Launcher/Popups/Languages/Window/Back");
-                l.Do("frames 1");
-                Assert.Equal("SETTINGS", l.Text("Launcher/Popups/Settings/Window/Title"));
-                Assert.DoesNotContain("Flags/fr", l.Do("show"));
-            }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("LANG", lang);
+            l.Do("click Launcher/Popups/Languages/Window/Back");
+            l.Do("frames 1");
+            Assert.Equal("SETTINGS", l.Text("Launcher/Popups/Settings/Window/Title"));
+            Assert.DoesNotContain("Flags/fr", l.Do("show"));
         }
     }
 

@@ -17,10 +17,13 @@ using Xunit;
 public sealed class Launcher : IDisposable
 {
     readonly TextWriter console = Console.Out;
+    readonly string machineLanguage = Environment.GetEnvironmentVariable("LANG");
     public readonly StringWriter output = new StringWriter();
 
-    public Launcher()
+    /// <param name="systemLanguage">The machine's locale (LANG) for this run.</param>
+    public Launcher(string systemLanguage = "en_US.UTF-8")
     {
+        Environment.SetEnvironmentVariable("LANG", systemLanguage);
         Console.SetOut(output);
         Player.Unload();
         PlayerPrefs.DeleteAll();
@@ -71,8 +74,9 @@ public sealed class Launcher : IDisposable
         Player.Unload();
         PlayerPrefs.DeleteAll();
         Console.SetOut(console);
+        Environment.SetEnvironmentVariable("LANG", machineLanguage);
         foreach (string dir in new[] { Path.Combine(AppContext.BaseDirectory, "app"), Application.dataPath })
-            if (Directory.Exists(dir) && Environment.GetEnvironmentVariable("KEEP") == null)
+            if (Directory.Exists(dir))
                 Directory.Delete(dir, true);
     }
 }
