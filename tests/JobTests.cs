@@ -273,6 +273,7 @@ public class JobTests
         l.Until(() => l.Find<PasswordPopup>() != null);
         Assert.Equal(UpdaterManager.State.Installing, l.Game.state);
         Assert.Equal("Installing 3.6.1...", l.Text("Launcher/IFSCL/Status"));
+        Assert.Contains("button Launcher/Popups/Password/Ok [Check] not clickable: not interactable", l.Do("show"));
     }
 
     [Fact]
