@@ -80,6 +80,7 @@ public static class Program
         password.inputField = Add<InputField>("Input", t);
         password.inputField.onValueChanged.AddListener(password.RefreshOk);
         password.okButton = Btn("Ok", t, password.Check);
+        password.okButton.interactable = false; // the input starts empty
         password.okText = password.okButton.GetComponentInChildren<Text>();
         Btn("Cancel", t, password.Cancel).GetComponentInChildren<Text>().text = "X";
         password.gameObject.SetActive(false);
