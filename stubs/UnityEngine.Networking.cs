@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task<byte[]> request;
-        byte[] bytes;
 
         public WWW(string url)
         {
@@ -44,7 +43,7 @@ namespace UnityEngine
         public byte[] bytesData { get { return isDone && !request.IsFaulted ? request.Result : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytesData); } }
 
-        public Texture2D texture { get { return new Texture2D(bytes = bytes ?? bytesData); } }
+        public Texture2D texture { get { return new Texture2D(bytesData); } }
     }
 }
 

@@ -41,7 +41,7 @@ public class JobTests
 
             l.Game.state = UpdaterManager.State.Error;
             l.Do("frames 1");
-            Assert.Contains("clickable", l.Do("show").Split('\n')[Array.FindIndex(l.Do("show").Split('\n'), s => s.StartsWith("button Launcher/IFSCL/Refresh"))]);
+            Assert.Contains("button Launcher/IFSCL/Refresh [refresh] clickable", l.Do("show"));
             l.Do("click Launcher/IFSCL/Refresh");
             Assert.Equal(UpdaterManager.State.Connecting, l.Game.state);
 

@@ -56,7 +56,11 @@ public sealed class Launcher : IDisposable
         return Do("show").Split('\n').Where(l => l.StartsWith(prefix)).Select(l => l.Substring(prefix.Length)).FirstOrDefault();
     }
 
-    public bool Shows(string path) { return Do("show").Contains(" " + path + " ") || Do("show").Contains(" " + path + ":"); }
+    public bool Shows(string path)
+    {
+        string screen = Do("show");
+        return screen.Contains(" " + path + " ") || screen.Contains(" " + path + ":");
+    }
 
     /// <summary>Runs frames until the condition holds, ten seconds at most.</summary>
     public void Until(Func<bool> condition)
