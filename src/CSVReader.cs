@@ -100,7 +100,8 @@ public class CSVReader
         {
             if (escaped && doubleQuoted)
             {
-                escaped = false;
+                // A quote right after the closing one is an escaped quote: the cell stays quoted.
+                escaped = charInLine == '"';
                 doubleQuoted = false;
             }
 
@@ -120,7 +121,8 @@ public class CSVReader
                     if (escaped && !doubleQuoted)
                         doubleQuoted = true;
 
-                    exitEscape = true;
+                    // Only a closing quote can start an escaped quote, so "" is an empty cell.
+                    exitEscape = doubleQuoted;
                 }
             }
 
@@ -154,7 +156,7 @@ public class CSVReader
         if (cells[0].StartsWith("Notfound: ") || cells[0].StartsWith("Error: "))
             return cells[0];
 
-        return cells[columnIndex];
+        return columnIndex < cells.Count ? cells[columnIndex] : string.Empty;
     }
 
     public string GetCellFromCSV(string ID, int columnIndex)

@@ -40,7 +40,7 @@ public class DialogPopup : MonoBehaviour {
     /// </summary>
     public bool isActive {
         get {
-            return descrID != string.Empty;
+            return !string.IsNullOrEmpty(descrID);
         }
     }
 

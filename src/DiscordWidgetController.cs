@@ -232,7 +232,8 @@ public class DiscordWidgetController : MonoBehaviour
                     if (ch.channelData.id == m.channel_id)
                         channelUI = ch;
 
-                channelUI.AddMember(m, memberPrefab.gameObject);
+                if (channelUI != null)
+                    channelUI.AddMember(m, memberPrefab.gameObject);
             }
         }
 

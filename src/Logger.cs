@@ -36,12 +36,12 @@ public class Logger : MonoBehaviour
                     break;
             }
 
-            // Trim applies only to the closing tag, not the whole string.
+            // Trim applies to the whole entry, so an empty stack trace leaves no trailing newline.
             return
-                (color != string.Empty ? "<color=" + color + ">" : string.Empty) +
+                ((color != string.Empty ? "<color=" + color + ">" : string.Empty) +
                 logString + "\n" +
                 stackTrace +
-                (color != string.Empty ? "</color>" : string.Empty)
+                (color != string.Empty ? "</color>" : string.Empty))
                 .Trim(new char[] { '\n' });
         }
 

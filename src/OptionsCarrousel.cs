@@ -217,8 +217,12 @@ public class OptionsCarrousel : MonoBehaviour
 
         if (force)
         {
-            // Writes to a temporary copy; the install, update and other fields stay unchanged.
-            actives[curIndex] = true;
+            // actives is only a copy, so the option's own field is switched on.
+            install |= curIndex == INSTALL;
+            update |= curIndex == UPDATE;
+            repair |= curIndex == REPAIR;
+            uninstall |= curIndex == UNINSTALL;
+            cancel |= curIndex == CANCEL;
         }
 
         if (actives[curIndex])

@@ -108,6 +108,8 @@ public class RentavexVersionManager : MonoBehaviour {
 
             earliestSupportedVersion = Version.CreateFromFullNumber(csv.SafeParse("earSupVerNum" + ending + platformEnd, "Rentavex", "9999.9999.9999.9999"));
 
+            unsupportedVersions.Clear();
+            verDis = false;
             foreach (string entry in csv.SafeParse("unsupVer" + ending + platformEnd, "Rentavex", currentVersion.fullNumber).Split(';')) {
                 string slice = entry.StartsWith("!") ? entry.Substring(1) : entry;
                 Version unsupVer = Version.CreateFromFullNumber(slice);
@@ -128,7 +130,7 @@ public class RentavexVersionManager : MonoBehaviour {
             }
 
             #region "Download Size Saving"
-            if (!string.IsNullOrEmpty(updateURL) && state == State.Obsolete) {
+            if (!string.IsNullOrEmpty(updateURL) && onlineVersion > currentVersion) {
                 try {
                     System.Net.WebRequest req = System.Net.WebRequest.Create(updateURL);
                     req.Method = "HEAD";

@@ -370,6 +370,7 @@ public class UpdaterManager : MonoBehaviour
             Debug.LogWarning("Installation coroutine called more than once");
             yield break;
         }
+        installationLaunched = true;
 
         // Wait for the game to be closed before replacing it
         if (isPlaying)
@@ -380,7 +381,6 @@ public class UpdaterManager : MonoBehaviour
             PopupsManager.Dialog.Cancel();
         }
 
-        installationLaunched = true;
         showLoad = true;
 
         string outFolder = this.gamePath;
@@ -1058,7 +1058,7 @@ public class UpdaterManager : MonoBehaviour
         {
             try
             {
-                Directory.Delete(gamePath);
+                Directory.Delete(gamePath, true);
             }
             catch (IOException e)
             {
@@ -1131,8 +1131,8 @@ public class UpdaterManager : MonoBehaviour
 
     public void StateDownloading()
     {
-        DownloadUpdate();
         state = State.Downloading;
+        DownloadUpdate();
     }
 
     public void StateInstalling()

@@ -76,9 +76,9 @@ public class UpdaterTextController : MonoBehaviour
                 thisText.text = Localization.getPatchkit("obsolete") + "\n" + Localization.getPatchkit("obsoleteCurLat").Replace("{cur}", currentVersion.niceNumber(isPublic)).Replace("{lat}", onlineVersion.niceNumber(isPublic))  + (totalMBytes > 0 ? " (" + string.Format("{0:0.0}", totalMBytes) + " MB)" : "") ;
                 break;
             case UpdaterManager.State.Downloading:
-                // The percentage is shown unrounded, while the byte counts use one decimal; the
-                // time part is left out while the remaining time is zero.
-                thisText.text = Localization.getPatchkit("downloading") + " " + onlineVersion.niceNumber(isPublic) + ": " + downloadPercentage + "%, " + string.Format("{0:0.0}", downloadMBytes) + " MB" + (totalMBytes > 0 ? " / " + string.Format("{0:0.0}", totalMBytes) + " MB" : "") + (timeRemaining != default(TimeSpan) ? " (" + timeRemaining.ToHMSString() + ")" : "");
+                // The percentage and the byte counts use one decimal; the time part is left out
+                // while the remaining time is zero.
+                thisText.text = Localization.getPatchkit("downloading") + " " + onlineVersion.niceNumber(isPublic) + ": " + roundedPercentage + "%, " + string.Format("{0:0.0}", downloadMBytes) + " MB" + (totalMBytes > 0 ? " / " + string.Format("{0:0.0}", totalMBytes) + " MB" : "") + (timeRemaining != default(TimeSpan) ? " (" + timeRemaining.ToHMSString() + ")" : "");
                 break;
             case UpdaterManager.State.Installing:
                 thisText.text = Localization.getPatchkit("installing").Replace("{lat}", onlineVersion.niceNumber(isPublic));

@@ -40,14 +40,14 @@ public class Version
         else if (num >= -999 && num <= 999)
         {
             num1 = num / 100;
-            num2 = num % 100;
+            num2 = num % 100 / 10;
             num3 = num % 10;
         }
         else if (num >= -9999 && num <= 9999)
         {
             num1 = num / 1000;
-            num2 = (num - 1000 * num1) / 10;
-            num3 = (num - 1000 * num1 - 100 * num2) / 100;
+            num2 = (num - 1000 * num1) / 100;
+            num3 = (num - 1000 * num1 - 100 * num2) / 10;
             num4 = (int)(num - 1000 * num1 - 100 * num2 - 10 * num3);
         }
         else
@@ -141,8 +141,8 @@ public class Version
         int num1 = 0;
         int num2 = 0;
         float num3 = 0;
-        // The build stays at -1 unless the input has four digits.
-        int num4 = -1;
+        // The build stays at 0 unless the input has four digits.
+        int num4 = 0;
 
         if (no >= -99 && no <= 99)
         {
@@ -159,8 +159,8 @@ public class Version
         else if (no >= -9999 && no <= 9999)
         {
             num1 = (int)(no / 1000);
-            num2 = (int)((no - 1000 * num1) / 10);
-            num3 = (int)((no - 1000 * num1 - 100 * num2) / 100);
+            num2 = (int)((no - 1000 * num1) / 100);
+            num3 = (int)((no - 1000 * num1 - 100 * num2) / 10);
             num4 = (int)(no - 1000 * num1 - 100 * num2 - 10 * num3);
         }
         else
@@ -184,13 +184,8 @@ public class Version
 
             int hash = 17;
 
-            hash = hash * 23 + num1.GetHashCode();
-
-            hash = hash * 23 + num2.GetHashCode();
-
-            hash = hash * 23 + num3.GetHashCode();
-
-            hash = hash * 23 + num4.GetHashCode();
+            // The joined number, as Equals compares it.
+            hash = hash * 23 + number.GetHashCode();
 
             return hash;
 
@@ -203,7 +198,7 @@ public class Version
             return false;
 
         var o = (Version)other;
-        // Equality compares the joined number only; GetHashCode mixes the four fields.
+        // Equality compares the joined number only, as GetHashCode does.
         return this.number == o.number;
     }
 
@@ -223,6 +218,8 @@ public class Version
 
     public static bool operator ==(Version a, Version b)
     {
+        if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+            return ReferenceEquals(a, b);
         return a.number == b.number;
     }
 

@@ -61,7 +61,7 @@ public class ZipUtil
 
     public static void Zip(string zipFileName, params string[] files)
     {
-        string dir = Path.GetDirectoryName(zipFileName);
+        string dir = Path.GetDirectoryName(Path.GetFullPath(zipFileName));
         Directory.CreateDirectory(dir);
 
         using (var zip = new ZipFile())

@@ -351,6 +351,15 @@ public class JobTests
             Assert.Null(l.Find<PasswordPopup>());
             Assert.False(File.Exists(game.zipPath));
             Assert.Equal(UpdaterManager.State.Connecting, game.state);
+
+            // Cancelled once the unzip has written files: the previous game is put back.
+            Directory.CreateDirectory(game.gamePath + "/IFSCL.app");
+            Directory.CreateDirectory(game.gamePath + "_old");
+            File.WriteAllText(game.gamePath + "_old/old", "");
+            PopupsManager.Password.Show(game, false);
+            l.Do("click Launcher/Popups/Password/Cancel");
+            l.Do("click " + Dialog + "Buttons/yes");
+            Assert.True(File.Exists(game.gamePath + "/old"));
         }
     }
 

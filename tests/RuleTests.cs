@@ -33,6 +33,10 @@ public class VersionTests
         Version fromInt = new Version(42);
         Assert.Equal(new[] { -1, 4 }, new[] { fromInt.num1, fromInt.num2 });
         Assert.Equal(2f, fromInt.num3);
+        Assert.Equal("1.2.3.0", new Version(123).fullNumber);
+        Assert.Equal("1.2.3.4", new Version(1234).fullNumber);
+        Assert.Equal("1.2.3.4", Version.CreateFromNumber(1234).fullNumber);
+        Assert.Equal(3610, Version.CreateFromShortNumber("361").number);
     }
 
     [Fact]
@@ -46,13 +50,15 @@ public class VersionTests
         Assert.True(Version.CreateFromFullNumber("9.9") < Version.CreateFromFullNumber("0.0.1"));
         Assert.True(Version.CreateFromFullNumber("3.6.1") == Version.CreateFromFullNumber("3.6.1.0"));
         Assert.True(a.IsSameVersionDifferentBuild(Version.CreateFromFullNumber("3.6.1.4")));
+        Assert.False(a == null);
+        Assert.True(a != null);
         Assert.Equal("1.11.0", (Version.CreateFromFullNumber("1.9.0") + Version.CreateFromFullNumber("0.2.0")).niceNumber());
     }
 }
 
 public class CSVReaderTests
 {
-    const string Sheet = "ID,IFSCL,Rentavex\ncurVerNum.mac,3.6.1,1.5.0\nnotes,\"fixes, and more\",\"line one\nline two\"\nblank,,x";
+    const string Sheet = "ID,IFSCL,Rentavex\ncurVerNum.mac,3.6.1,1.5.0\nnotes,\"fixes, and more\",\"line one\nline two\"\nblank,,x\nquotes,\"\",\"say \"\"hi\"\", bye\"";
 
     [Fact]
     public void QuotedCellsKeepTheirCommasAndLineBreaks()
@@ -61,6 +67,8 @@ public class CSVReaderTests
         Assert.Equal("3.6.1", csv.Parse("curVerNum.mac", "IFSCL"));
         Assert.Equal("fixes, and more", csv.Parse("notes", "IFSCL"));
         Assert.Equal("line one\nline two", csv.Parse("notes", "Rentavex"));
+        Assert.Equal("", csv.Parse("quotes", "IFSCL"));
+        Assert.Equal("say \"hi\", bye", csv.Parse("quotes", "Rentavex"));
         Assert.Equal(new List<string> { "IFSCL", "Rentavex" }, csv.GetSimpleColumns());
     }
 
@@ -171,6 +179,10 @@ public class OptionsCarrouselTests
             options.SwitchRepair(false);
             Assert.Equal(OptionsCarrousel.CANCEL, options.curIndex);
             Assert.False(options.Previous.gameObject.activeSelf);
+
+            options.Set(OptionsCarrousel.INSTALL, true);
+            Assert.True(options.install);
+            Assert.True(options.Install.gameObject.activeSelf);
         }
     }
 }
@@ -315,6 +327,7 @@ public class PublicCallTests
     public void ZipUtilZipsUnzipsAndRefusesAWrongPassword()
     {
         string dir = Path.Combine(Path.GetTempPath(), "zip-" + Guid.NewGuid());
+        string cwd = Directory.GetCurrentDirectory();
         try
         {
             Directory.CreateDirectory(dir);
@@ -322,6 +335,9 @@ public class PublicCallTests
             ZipUtil.Zip(Path.Combine(dir, "z/plain.zip"), Path.Combine(dir, "a.txt"));
             ZipUtil.Unzip(Path.Combine(dir, "z/plain.zip"), Path.Combine(dir, "out"));
             Assert.Equal("A", File.ReadAllText(Path.Combine(dir, "out/a.txt")));
+            Directory.SetCurrentDirectory(dir);
+            ZipUtil.Zip("bare.zip", "a.txt");
+            Assert.True(ZipUtil.CheckPass(Path.Combine(dir, "bare.zip"), null));
 
             string locked = Path.Combine(dir, "locked.zip");
             using (var zip = new Ionic.Zip.ZipFile())
@@ -343,6 +359,7 @@ public class PublicCallTests
         }
         finally
         {
+            Directory.SetCurrentDirectory(cwd);
             Directory.Delete(dir, true);
         }
     }
@@ -474,8 +491,8 @@ public class LoggerTests
     {
         Assert.Equal("<color=red>boom\nat A</color>", new Logger.LogItem("boom", "at A", LogType.Exception).ToString());
         Assert.Equal("<color=orange>careful\n</color>", new Logger.LogItem("careful", "", LogType.Warning).ToString());
-        Assert.Equal("plain\n", new Logger.LogItem("plain", "", LogType.Log).ToString());
-        Assert.Equal("plain\n\nnext\nat B", Logger.LogItem.ListToString(new List<Logger.LogItem> { new Logger.LogItem("plain", "", LogType.Log), new Logger.LogItem("next", "at B", LogType.Log) }));
+        Assert.Equal("plain", new Logger.LogItem("plain", "", LogType.Log).ToString());
+        Assert.Equal("plain\nnext\nat B", Logger.LogItem.ListToString(new List<Logger.LogItem> { new Logger.LogItem("plain", "", LogType.Log), new Logger.LogItem("next", "at B", LogType.Log) }));
 
         using (var l = new Launcher())
         {
