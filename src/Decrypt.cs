@@ -12,24 +12,24 @@ public static class Decrypt
 
     private static string secondaryKey = string.Empty;
 
-    public static string Destlit(string decad)
+    public static string Text(string encrypted)
     {
-        string encrypted = string.Empty;
+        string decrypted = string.Empty;
 
-        for (int i = 0; i < decad.Length; i++)
-            encrypted += (char)(decad[i] ^ encryptedKey[i % encryptedKey.Length]);
+        for (int i = 0; i < encrypted.Length; i++)
+            decrypted += (char)(encrypted[i] ^ encryptedKey[i % encryptedKey.Length]);
 
-        return encrypted;
+        return decrypted;
     }
 
-    public static string Destlit(string decad, string cne)
+    public static string Text(string encrypted, string key)
     {
-        string encrypted = string.Empty;
+        string decrypted = string.Empty;
 
-        for (int i = 0; i < decad.Length; i++)
-            encrypted += (char)(decad[i] ^ cne[i % cne.Length]);
+        for (int i = 0; i < encrypted.Length; i++)
+            decrypted += (char)(encrypted[i] ^ key[i % key.Length]);
 
-        return encrypted;
+        return decrypted;
     }
 
     public static void DecryptKey()

@@ -153,7 +153,7 @@ public class DiscordWidgetController : MonoBehaviour
         dataObtained = false;
         loadingNo = 0;
 
-        WWW www = new WWW(Decrypt.Destlit("f\u007Fneo$\u0010#r`6fAn=btj\u0004mdw:}nV#q|,iJovXw\u007FXxnh\\XC\u0010{\u007Fm\"`Z23pkt")
+        WWW www = new WWW(Decrypt.Text("f\u007Fneo$\u0010#r`6fAn=btj\u0004mdw:}nV#q|,iJovXw\u007FXxnh\\XC\u0010{\u007Fm\"`Z23pkt")
             .Replace("[serverID]", serverID));
         yield return www;
 

@@ -17,9 +17,9 @@ public class DiscordWidgetMemberUI : MonoBehaviour
 
     bool avatarSet = false;
 
-    private List<string> gameCreator = new List<string>(new string[] { Decrypt.Destlit("<?#!%*\u000E9/?w<\u001A$m37)") });
-    private List<string> superTester = new List<string>(new string[] { Decrypt.Destlit("<?#!%*\u000E9/?w<\u001A$m37)"), Decrypt.Destlit("<;/ +-\t=/8v4\u001C-`:2\"") });
-    private List<string> moderator = new List<string>(new string[] { Decrypt.Destlit("<?#!%*\u000E9/?w<\u001A$m37)"), Decrypt.Destlit("<;/ +-\t=/8v4\u001C-`:2\""), Decrypt.Destlit("?=)--.\u00069$0u0\u001A%i77(") });
+    private List<string> gameCreator = new List<string>(new string[] { Decrypt.Text("<?#!%*\u000E9/?w<\u001A$m37)") });
+    private List<string> superTester = new List<string>(new string[] { Decrypt.Text("<?#!%*\u000E9/?w<\u001A$m37)"), Decrypt.Text("<;/ +-\t=/8v4\u001C-`:2\"") });
+    private List<string> moderator = new List<string>(new string[] { Decrypt.Text("<?#!%*\u000E9/?w<\u001A$m37)"), Decrypt.Text("<;/ +-\t=/8v4\u001C-`:2\""), Decrypt.Text("?=)--.\u00069$0u0\u001A%i77(") });
 
     public void Setup(DiscordWidgetMembers _memberData)
     {

@@ -74,7 +74,7 @@ public class RentavexVersionManager : MonoBehaviour {
     IEnumerator getOnlineVersionNumber() {
         downloadPercentage = 0;
         checking = true;
-        WWW www = new WWW(Online.GoogleDrive.GetSheetDownloadLink(Decrypt.Destlit(latestVersionDocID)));
+        WWW www = new WWW(Online.GoogleDrive.GetSheetDownloadLink(Decrypt.Text(latestVersionDocID)));
         yield return www;
 
         if (www.error != null) {

@@ -41,7 +41,7 @@ public class UpdaterManager : MonoBehaviour
 
     public string gamePath => Directory.GetParent(Application.dataPath).FullName + "/app/" + gameNameLong;
     public string exePath => gamePath + "/" + gameNameLong + ".app/Contents/MacOS/" + gameNameLong;
-    public string saLoc => gamePath + "/" + gameNameLong + Decrypt.Destlit(" jje3]Pbbl+q]3\u000Bfwu_|h\u007Ff3Z^xw&\u0016q\\y8nmtMOxiphm\u0010");
+    public string saLoc => gamePath + "/" + gameNameLong + Decrypt.Text(" jje3]Pbbl+q]3\u000Bfwu_|h\u007Ff3Z^xw&\u0016q\\y8nmtMOxiphm\u0010");
     public bool gameInstalled => Directory.Exists(gamePath) && Directory.Exists(saLoc);
 
     public bool isConnected = true;
@@ -146,7 +146,7 @@ public class UpdaterManager : MonoBehaviour
         downloadPercentage = 0f;
         showLoad = true;
 
-        WWW www = new WWW(Online.GoogleDrive.GetSheetDownloadLink(Decrypt.Destlit(latestVersionDocID).Trim(), "0"));
+        WWW www = new WWW(Online.GoogleDrive.GetSheetDownloadLink(Decrypt.Text(latestVersionDocID).Trim(), "0"));
 
         yield return www;
 
@@ -475,11 +475,11 @@ public class UpdaterManager : MonoBehaviour
         }
 
         Canvas.ForceUpdateCanvases();
-        string destlit = zipPath;
+        string zipFile = zipPath;
 
         yield return Ninja.JumpBack;
         {
-            ZipUtil.UnzipWithPass(destlit, outFolder, pass);
+            ZipUtil.UnzipWithPass(zipFile, outFolder, pass);
         }
 
         yield return Ninja.JumpToUnity;
@@ -528,14 +528,14 @@ public class UpdaterManager : MonoBehaviour
 
     IEnumerator getVersion()
     {
-        var path = ("file:///" + saLoc + Decrypt.Destlit("jjntJ")).Replace("\\", "/");
+        var path = ("file:///" + saLoc + Decrypt.Text("jjntJ")).Replace("\\", "/");
 
-        WWW www = new WWW(path + Decrypt.Destlit(" o{a"));
+        WWW www = new WWW(path + Decrypt.Text(" o{a"));
         yield return www;
 
-        if (www.error != null && www.error.StartsWith(Decrypt.Destlit(":;.")))
+        if (www.error != null && www.error.StartsWith(Decrypt.Text(":;.")))
         {
-            www = new WWW(path + Decrypt.Destlit(" \u007Fba"));
+            www = new WWW(path + Decrypt.Text(" \u007Fba"));
             yield return www;
 
             if (www.error != null)
@@ -554,14 +554,14 @@ public class UpdaterManager : MonoBehaviour
         bool icon = true;
         bool title = true;
 
-        var path = ("file:///" + saLoc + Decrypt.Destlit("jjnt")).Replace("\\", "/");
+        var path = ("file:///" + saLoc + Decrypt.Text("jjnt")).Replace("\\", "/");
 
-        WWW www = new WWW(path + Decrypt.Destlit("G%~th"));
+        WWW www = new WWW(path + Decrypt.Text("G%~th"));
         yield return www;
 
-        if (www.error != null && www.error.StartsWith(Decrypt.Destlit(":;.")))
+        if (www.error != null && www.error.StartsWith(Decrypt.Text(":;.")))
         {
-            www = new WWW(path + Decrypt.Destlit("G%j{{"));
+            www = new WWW(path + Decrypt.Text("G%j{{"));
             yield return www;
 
             if (www.error != null)
@@ -571,12 +571,12 @@ public class UpdaterManager : MonoBehaviour
             }
         }
 
-        WWW www2 = new WWW(path + Decrypt.Destlit("Z%~th"));
+        WWW www2 = new WWW(path + Decrypt.Text("Z%~th"));
         yield return www2;
 
-        if (www2.error != null && www2.error.StartsWith(Decrypt.Destlit(":;.")))
+        if (www2.error != null && www2.error.StartsWith(Decrypt.Text(":;.")))
         {
-            www2 = new WWW(path + Decrypt.Destlit("Z%j{{"));
+            www2 = new WWW(path + Decrypt.Text("Z%j{{"));
             yield return www2;
 
             if (www2.error != null)
