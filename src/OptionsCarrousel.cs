@@ -132,22 +132,22 @@ public class OptionsCarrousel : MonoBehaviour
         AfterSwitch(CANCEL, b);
     }
 
-    public void AfterSwitch(int curInd, bool action)
+    public void AfterSwitch(int index, bool switchedOn)
     {
         Previous.gameObject.SetActive(activeButtons > 1);
         Next.gameObject.SetActive(activeButtons > 1);
 
         // When the first option turns on, the carousel jumps to it; Prev then Next ends on that
         // same index.
-        if (action && activeButtons == 1)
+        if (switchedOn && activeButtons == 1)
         {
-            curIndex = curInd;
+            curIndex = index;
             ShowPrev();
             ShowNext();
         }
 
         // When an option turns off, the carousel moves on to the next one still active.
-        if (!action && activeButtons != 0)
+        if (!switchedOn && activeButtons != 0)
         {
             ShowNext();
         }
@@ -161,7 +161,7 @@ public class OptionsCarrousel : MonoBehaviour
         if (activeButtons <= 0) { return; }
 
         // The start index stops the loop after one full lap, even if nothing else is active.
-        int numTries = curIndex;
+        int startIndex = curIndex;
 
         curIndex--;
         if (curIndex < 0)
@@ -169,7 +169,7 @@ public class OptionsCarrousel : MonoBehaviour
             curIndex = buttons.Count - 1;
         }
 
-        while (!actives[curIndex] && curIndex != numTries)
+        while (!actives[curIndex] && curIndex != startIndex)
         {
             curIndex--;
             if (curIndex < 0)
@@ -187,7 +187,7 @@ public class OptionsCarrousel : MonoBehaviour
         if (activeButtons <= 0) { return; }
 
         // Stops after one full wrap, like ShowPrev.
-        int numTries = curIndex;
+        int startIndex = curIndex;
 
         curIndex++;
         if (curIndex == buttons.Count)
@@ -195,7 +195,7 @@ public class OptionsCarrousel : MonoBehaviour
             curIndex = 0;
         }
 
-        while (!actives[curIndex] && curIndex != numTries)
+        while (!actives[curIndex] && curIndex != startIndex)
         {
             curIndex++;
             if (curIndex == buttons.Count)

@@ -151,7 +151,7 @@ public class SelfUpdaterUI : MonoBehaviour {
         }
         closeButton.gameObject.SetActive( inCooldown );
         // Passed to niceNumber for every version shown.
-        bool error = true;
+        bool isPublic = true;
         switch( state ) {
             case RentavexVersionManager.State.NoConnexion:
                 statusText.text = Localization.getPatchkit( "noConnexion" );
@@ -162,14 +162,14 @@ public class SelfUpdaterUI : MonoBehaviour {
                 downloadPercentage = 0;
                 break;
             case RentavexVersionManager.State.Updated:
-                statusText.text = Localization.getPatchkit( "rentavexUpdated" ).Replace( "{cur}", manager.currentVersion.niceNumber( error ) );
+                statusText.text = Localization.getPatchkit( "rentavexUpdated" ).Replace( "{cur}", manager.currentVersion.niceNumber( isPublic ) );
                 downloadPercentage = 100;
                 break;
             case RentavexVersionManager.State.Unsupported:
             case RentavexVersionManager.State.Obsolete:
                 // Example with Obsolete state and 12.345 total MB: the key is "rentavexObsolete"
                 // and the size shows as " (12.3 MB)"; a size of 0 or less is left out.
-                statusText.text = Localization.getPatchkit( "rentavex" + state ) + "\n" + Localization.getPatchkit( "obsoleteCurLat" ).Replace( "{cur}", manager.currentVersion.niceNumber( error ) ).Replace( "{lat}", manager.onlineVersion.niceNumber( error ) ) + (
+                statusText.text = Localization.getPatchkit( "rentavex" + state ) + "\n" + Localization.getPatchkit( "obsoleteCurLat" ).Replace( "{cur}", manager.currentVersion.niceNumber( isPublic ) ).Replace( "{lat}", manager.onlineVersion.niceNumber( isPublic ) ) + (
                     (
                         manager.totalMBytes > 0
                     )

@@ -926,12 +926,12 @@ public class UpdaterManager : MonoBehaviour
 
     public void RefreshButtons()
     {
-        bool noData = !((onlineVersion == new Version(-1, 0, 0, 0)) || updateURL == string.Empty);
+        bool hasData = !((onlineVersion == new Version(-1, 0, 0, 0)) || updateURL == string.Empty);
         bool installed = gameInstalled;
 
-        optionsCarrousel.SwitchInstall(state == State.Uninstalled && !installed && noData);
-        optionsCarrousel.SwitchUpdate(state == State.Obsolete && noData);
-        optionsCarrousel.SwitchRepair(state != State.NoConnexion && state != State.Connecting && state != State.Uninstalled && state != State.Unavailable && state != State.Obsolete && state != State.Downloading && state != State.Installing && installed && noData);
+        optionsCarrousel.SwitchInstall(state == State.Uninstalled && !installed && hasData);
+        optionsCarrousel.SwitchUpdate(state == State.Obsolete && hasData);
+        optionsCarrousel.SwitchRepair(state != State.NoConnexion && state != State.Connecting && state != State.Uninstalled && state != State.Unavailable && state != State.Obsolete && state != State.Downloading && state != State.Installing && installed && hasData);
         optionsCarrousel.SwitchUninstall(state != State.Uninstalled && state != State.Downloading && state != State.Installing && installed);
         optionsCarrousel.SwitchCancel(state == State.Downloading || state == State.Installing);
         playButton.interactable = state != State.Installing && gameInstalled;

@@ -44,7 +44,7 @@ public class UpdaterTextController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Always false here, so version strings in this label never show the build number.
+        // Always false here, so version strings in this label show the build number when it is not 0.
         bool isPublic = false;
 
         // A disabled launcher overrides every updater state and shows only the update message.

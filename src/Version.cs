@@ -85,8 +85,7 @@ public class Version
     {
         get
         {
-            // With num1 = -1 the digits are joined after the minus sign, so short versions give a
-            // negative number.
+            // With num1 = -1 the first number is left out, as in fullNumber.
             return number.ToString();
         }
     }
