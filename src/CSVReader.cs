@@ -222,8 +222,7 @@ public class CSVReader
 
     public List<string> GetColumns()
     {
-        List<string> columns = GetEscapedCells(GetLineFromID(GetEscapedLines(), HEADER_ID));
-        return columns;
+        return GetEscapedCells(GetLineFromID(GetEscapedLines(), HEADER_ID));
     }
 
     public bool IDExists(string ID)

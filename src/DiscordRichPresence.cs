@@ -71,13 +71,13 @@ public class DiscordRichPresence : MonoBehaviour
     // Player preferences
     public void LoadPreferences()
     {
-        displayDownloads = PlayerPrefs.GetInt("DRPC_dispDown", 1) == 1 ? true : false;
-        displayDownloadInfo = PlayerPrefs.GetInt("DRPC_dispDownInfo", 1) == 1 ? true : false;
-        displayPlayingInfo = PlayerPrefs.GetInt("DRPC_dispPlayInfo", 1) == 1 ? true : false;
-        displayRentavexUpdates = PlayerPrefs.GetInt("DRPC_dispKolUp", 1) == 1 ? true : false;
-        displayRentavexUpdatesInfo = PlayerPrefs.GetInt("DRPC_dispKolUpInfo", 1) == 1 ? true : false;
+        displayDownloads = PlayerPrefs.GetInt("DRPC_dispDown", 1) == 1;
+        displayDownloadInfo = PlayerPrefs.GetInt("DRPC_dispDownInfo", 1) == 1;
+        displayPlayingInfo = PlayerPrefs.GetInt("DRPC_dispPlayInfo", 1) == 1;
+        displayRentavexUpdates = PlayerPrefs.GetInt("DRPC_dispKolUp", 1) == 1;
+        displayRentavexUpdatesInfo = PlayerPrefs.GetInt("DRPC_dispKolUpInfo", 1) == 1;
         // Loaded last: its setter saves every preference, so the others must be loaded first.
-        showRichPresence = PlayerPrefs.GetInt("DRPC_show", 1) == 1 ? true : false;
+        showRichPresence = PlayerPrefs.GetInt("DRPC_show", 1) == 1;
 
         // If any loaded flag broke a rule, the corrected values are written back so storage
         // matches memory.

@@ -55,8 +55,7 @@ public class NetworkButton : MonoBehaviour
 
                 //For cache reasons, the thumbnail is now loaded in UpdaterManager - Only this is fine here
 
-                Image but = transform.parent.GetComponent<Image>();
-                but.sprite = um.latTrailerPic;
+                transform.parent.GetComponent<Image>().sprite = um.latTrailerPic;
             }
         }
 

@@ -135,9 +135,7 @@ public class RentavexVersionManager : MonoBehaviour {
                     System.Net.WebRequest req = System.Net.WebRequest.Create(updateURL);
                     req.Method = "HEAD";
                     using (System.Net.WebResponse resp = req.GetResponse()) {
-                        int ContentLength;
-                        if (int.TryParse(resp.Headers.Get("Content-Length"), out ContentLength)) { }
-                        downloadSize = ContentLength;
+                        int.TryParse(resp.Headers.Get("Content-Length"), out downloadSize);
                     }
                 } catch (Exception ex) {
                     Debug.Log("RentavexVersionManager: updateURL is not valid: " + ex.Message);

@@ -205,10 +205,7 @@ public class UpdaterManager : MonoBehaviour
                     request.Method = "HEAD";
                     using (WebResponse response = request.GetResponse())
                     {
-                        int fileSize;
-                        if (Int32.TryParse(response.Headers.Get("Content-Length"), out fileSize))
-                        { }
-                        downloadSize = fileSize;
+                        Int32.TryParse(response.Headers.Get("Content-Length"), out downloadSize);
                     }
                 }
                 catch (Exception e)
@@ -275,11 +272,7 @@ public class UpdaterManager : MonoBehaviour
 
             if (this.downloadSize == 0)
             {
-                int length = 0;
-
-                int.TryParse(req.GetResponseHeader("Content-Length"), out length);
-
-                this.downloadSize = length;
+                int.TryParse(req.GetResponseHeader("Content-Length"), out this.downloadSize);
             }
 
             CalculateRemainingTime();
@@ -294,11 +287,7 @@ public class UpdaterManager : MonoBehaviour
 
         if (this.downloadSize == 0)
         {
-            int length = 0;
-
-            int.TryParse(req.GetResponseHeader("Content-Length"), out length);
-
-            this.downloadSize = length;
+            int.TryParse(req.GetResponseHeader("Content-Length"), out this.downloadSize);
         }
 
         Debug.Log("Download finished at: " + downloadPercentage + "% " + (this.downloadBytes / 1024 / 1024) + "MB (" + this.downloadBytes + " bytes) / " + (this.downloadSize / 1024 / 1024) + "MB (" + this.downloadSize + " bytes) after " + (DateTime.Now - downloadStart).ToHMSString());
@@ -348,7 +337,7 @@ public class UpdaterManager : MonoBehaviour
         if (downloadPercentage > 5)
         {
             double timeElapsed = (DateTime.Now - downloadStart).TotalSeconds;
-            double bytesPerSeconds = ((double)downloadBytes / timeElapsed);
+            double bytesPerSeconds = downloadBytes / timeElapsed;
             double remainingBytes = downloadSize - downloadBytes;
 
             double secondsRemaining = (remainingBytes / bytesPerSeconds);

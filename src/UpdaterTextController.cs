@@ -22,9 +22,9 @@ public class UpdaterTextController : MonoBehaviour
     /// <summary>
     /// Bytes become megabytes with 1024*1024 and then one decimal, so 5,347,737 bytes shows as 5.1.
     /// </summary>
-    float downloadMBytes { get { return Mathf.Round((float)downloadBytes * sensitivity / 1024 / 1024) / sensitivity; } }
+    float downloadMBytes { get { return Mathf.Round(downloadBytes * sensitivity / 1024 / 1024) / sensitivity; } }
     int totalBytes { get { return linkedManager.downloadSize; } }
-    float totalMBytes { get { return Mathf.Round((float)totalBytes * sensitivity / 1024 / 1024) / sensitivity; } }
+    float totalMBytes { get { return Mathf.Round(totalBytes * sensitivity / 1024 / 1024) / sensitivity; } }
     string errorCode { get { return linkedManager.errorCode; } }
     TimeSpan timeRemaining { get { return linkedManager.timeRemaining; } }
 

@@ -146,10 +146,7 @@ public class WindowManager : MonoBehaviour
     /// </summary>
     public static void CanClose(UpdaterManager um)
     {
-        if (ums.Contains(um))
-        {
-        }
-        else
+        if (!ums.Contains(um))
         {
             ums.Add(um);
         }

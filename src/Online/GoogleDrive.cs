@@ -6,15 +6,13 @@ namespace Online
     {
         public static string GetDownloadLink(string ID)
         {
-            string link = Decrypt.Text("cru|l\u0013$)e~v_n(fcpNgc/opD$sb3zQ{isx\"Mdqo`pHo hh\"", "") + ID;
-            return link;
+            return Decrypt.Text("cru|l\u0013$)e~v_n(fcpNgc/opD$sb3zQ{isx\"Mdqo`pHo hh\"", "") + ID;
         }
 
         public static string GetSheetDownloadLink(string ID, string sheetID = "0")
         {
-            string link = Decrypt.Text("cru|l\u0013$)ec|Z%ancxEn(bcr\u0006xvsi~MxndikZ$b.WLyYC@HWzNCUSVmV)dtoFyr>jp[fgu1|Z} fe{\u0014PUIIZ}TOEQ"
+            return Decrypt.Text("cru|l\u0013$)ec|Z%ancxEn(bcr\u0006xvsi~MxndikZ$b.WLyYC@HWzNCUSVmV)dtoFyr>jp[fgu1|Z} fe{\u0014PUIIZ}TOEQ"
                 , "").Replace("[SPREADHSEET_ID]", ID).Replace("[SHEET_ID]", sheetID);
-            return link;
         }
     }
 }
